@@ -118,6 +118,7 @@ namespace Sudoku
 			if(found==false)
 				return true;
 
+			found = false;
 			for(int row=0; row<size_m; row++)
 			{
 				if(row!=r && CheckPosition(row, c, val))
