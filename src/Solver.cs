@@ -114,6 +114,7 @@ namespace Sudoku
 		{
 			ArrayList candidates = new ArrayList();
 			GenerateCandidates(candidates);
+			search_depth = 0;
 
 
 			//first find and fill in all candidates guaranteed to succeed (with only one possibility)
@@ -126,14 +127,30 @@ namespace Sudoku
 					Candidate candidate = (Candidate) candidates[i];
 					int val;
 					candidate.GetNextCandidate(out val);
-					board_m.SetValue(candidate.Row, candidate.Col, val);
+					// Two cells left with the same single value mean there is no solution. The
+					// second is not filled, and the checks below find the dead end.
+					if(board_m.CheckPosition(candidate.Row, candidate.Col, val))
+						board_m.SetValue(candidate.Row, candidate.Col, val);
 				}
 
 				GenerateCandidates(candidates);
 			}
 
+			// GenerateCandidates leaves out an empty cell that takes no value, so any empty cell
+			// missing from the list means there is no solution.
+			int empty_cells = 0;
+			for(int r=0; r<size_m; r++)
+			{
+				for(int c=0; c<size_m; c++)
+				{
+					if(board_m.GetValue(r, c)==-1)
+						empty_cells++;
+				}
+			}
+			if(empty_cells!=candidates.Count)
+				return false;
+
 			int pos = 0;
-			search_depth = 0;
 			int num_solutions = 0;
 			bool result = true;
 			while(pos<candidates.Count)
