@@ -43,7 +43,7 @@ namespace Sudoku.Tests
 		{
 			Assert.False(new SudokuBoard(9).OnlyPossiblePosition(0, 0, 0));
 
-			// Row 0 has no other place for value 0; column 0 and the block have.
+			// Row 0 has no other place for value 0.
 			SudokuBoard board = new SudokuBoard(9);
 			board.SetValue(3, 1, 0);
 			board.SetValue(6, 2, 0);
