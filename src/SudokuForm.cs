@@ -440,6 +440,13 @@ namespace Sudoku
 		{
 			if( disposing )
 			{
+				// Stops a generation that is still running, whose updates would otherwise reach the
+				// closed window and throw on the worker thread.
+				if(generate_thread_m != null)
+				{
+					generate_thread_m.Abort();
+					generate_thread_m.Join();
+				}
 				if(components != null)
 				{
 					components.Dispose();

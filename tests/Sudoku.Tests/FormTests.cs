@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -162,6 +163,12 @@ namespace Sudoku.Tests
 			Assert.NotEqual(new string('.', 81), puzzle);
 			Assert.True(new Solver(Board).CheckUniqueSolution());
 			Assert.Equal(puzzle, RuleTests.Show(Board));
+
+			// Closing the window while another generation runs stops it, so no update of it can
+			// reach the closed window.
+			Click("generateButton");
+			form.Close();
+			Assert.False(((Thread)Member("generate_thread_m").GetValue(form)).IsAlive);
 		}
 	}
 }
