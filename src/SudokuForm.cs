@@ -90,6 +90,8 @@ namespace Sudoku
 				else
 					e.Graphics.DrawLine(normal_pen, 0, i*cell_height, board_display.Width, i*cell_height);
 			}
+			block_border_pen.Dispose();
+			normal_pen.Dispose();
 
 			FontFamily family = new FontFamily("Arial");
 			Font font = null;
@@ -97,6 +99,8 @@ namespace Sudoku
 			// a 46-pixel cell that is 34 px. At the smallest cell sizes the loop ends at 3 px.
 			for(int i=50; i>=3; i--)
 			{
+				if(font != null)
+					font.Dispose();
 				font = new Font(family, (float)i, FontStyle.Regular, GraphicsUnit.Pixel);
 				if (font.Size < cell_height*0.75)
 					break;
@@ -117,6 +121,7 @@ namespace Sudoku
 						e.Graphics.DrawString((board_m.GetValue(r,c)+1).ToString(),font,System.Drawing.Brushes.Black, panel, panel_format);
 				}
 			}
+			panel_format.Dispose();
 
 			int current_row, current_col;
 			board_m.GetCurrentPos(out current_row, out current_col);
@@ -315,6 +320,8 @@ namespace Sudoku
 				System.Drawing.Graphics graphics = board_display.CreateGraphics();
 				float circle_diameter = (float)(((width<height?width:height))*0.75);
 				graphics.FillEllipse(brush, (float)(c.Col*width+width/2.0-circle_diameter/2.0), (float)(c.Row*height+height/2.0-circle_diameter/2.0),circle_diameter, circle_diameter);
+				graphics.Dispose();
+				brush.Dispose();
 			}
 		}
 
@@ -422,6 +429,7 @@ namespace Sudoku
             System.Drawing.Graphics graphics = complexityBox.CreateGraphics();
             // Paints straight over the text box, so any redraw of the box erases the bar.
             graphics.FillRectangle(System.Drawing.Brushes.Lime, 0, 0, (complexityBox.Width*percent)/100, complexityBox.Height);
+            graphics.Dispose();
         }
 
         private void GenerationDone(SudokuBoard board)
