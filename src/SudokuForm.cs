@@ -67,14 +67,14 @@ namespace Sudoku
 		/// </summary>
 		private void board_display_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			int cell_width = board_display.Width/9;
-			int cell_height = board_display.Height/9;
+			int cell_width = board_display.Width/size_m;
+			int cell_height = board_display.Height/size_m;
 
 			Pen block_border_pen = new Pen(Color.FromArgb(255,0,0,0),3.0f);
 			Pen normal_pen = new Pen(Color.FromArgb(255,0,0,0),1.0f);
 			block_border_pen.Alignment = System.Drawing.Drawing2D.PenAlignment.Center;
 			normal_pen.Alignment = System.Drawing.Drawing2D.PenAlignment.Center;
-			for(int i=1; i<9; i++)
+			for(int i=1; i<size_m; i++)
 			{
 				// With a block size of 3, lines 3 and 6 are drawn with the thicker pen to mark the
 				// block borders.
@@ -83,7 +83,7 @@ namespace Sudoku
 				else
 					e.Graphics.DrawLine(normal_pen, i*cell_width, 0, i*cell_width, board_display.Height);
 			}
-			for(int i=1; i<9; i++)
+			for(int i=1; i<size_m; i++)
 			{
 				if(i%board_m.BlockSize==0)
 					e.Graphics.DrawLine(block_border_pen, 0, i*cell_height, board_display.Width, i*cell_height);
@@ -110,9 +110,9 @@ namespace Sudoku
 			panel_format.Alignment = StringAlignment.Center;
 			panel_format.LineAlignment = StringAlignment.Center;
 
-			for(int r=0; r<9; r++)
+			for(int r=0; r<size_m; r++)
 			{
-				for(int c=0; c<9; c++)
+				for(int c=0; c<size_m; c++)
 				{
 					System.Drawing.RectangleF panel = new RectangleF(c*cell_width, r*cell_height, cell_width, cell_height);
 					if(board_m.GetValue(r,c)<0)
@@ -160,13 +160,13 @@ namespace Sudoku
 
 		private void board_display_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			int cell_width = board_display.Width/9;
-			int cell_height = board_display.Height/9;
+			int cell_width = board_display.Width/size_m;
+			int cell_height = board_display.Height/size_m;
 			// Clicks in the leftover strip past nine cells give index 9, which the check below
 			// ignores.
 			int col = e.X/cell_width;
 			int row = e.Y/cell_height;
-			if(row<9 && col<9)
+			if(row<size_m && col<size_m)
 			{
 				board_m.SetCurrentPos(row, col);
 				board_display.Invalidate();
@@ -294,8 +294,8 @@ namespace Sudoku
 			ArrayList candidates = new ArrayList();
 			Solver solver = new Solver(board_m);
 			solver.GenerateCandidates(candidates);
-			int width = board_display.Width / 9;
-			int height = board_display.Height / 9;
+			int width = board_display.Width / size_m;
+			int height = board_display.Height / size_m;
 			for(int i=0; i<candidates.Count; i++)
 			{
 				Candidate c = (Candidate) candidates[i];
@@ -344,18 +344,18 @@ namespace Sudoku
         private void GenerateSudokuThread()
         {
             SudokuBoard generated_board = new SudokuBoard(size_m);
-            int[] index_array = new int[9];
-            for (int i = 0; i < 9; i++)
+            int[] index_array = new int[size_m];
+            for (int i = 0; i < size_m; i++)
             {
                 index_array[i] = i;
             }
 
             Random random = new Random();
             // A Fisher-Yates shuffle writes a random permutation of 0..8 across row 0.
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < size_m; i++)
             {
                 int r_;
-                r_ = random.Next(9 - i) + i;
+                r_ = random.Next(size_m - i) + i;
                 generated_board.SetValue(0, i, index_array[r_]);
                 int tmp = index_array[i];
                 index_array[i] = index_array[r_];
@@ -363,10 +363,10 @@ namespace Sudoku
             }
             // Fills column 0 from the values not yet used in index_array. When a draw conflicts
             // with the top-left block, the same row is tried again with a fresh draw.
-            for (int r = 1; r < 9; r++)
+            for (int r = 1; r < size_m; r++)
             {
                 int r_;
-                r_ = random.Next(9 - r) + r;
+                r_ = random.Next(size_m - r) + r;
                 if (generated_board.CheckPosition(r, 0, index_array[r_]))
                 {
                     generated_board.SetValue(r, 0, index_array[r_]);
@@ -408,13 +408,13 @@ namespace Sudoku
 				BeginInvoke(DelegateUpdateProgress_m, param);
                 // A cell index maps to row index/9 and column index%9. For example, 40 is row 4,
                 // column 4.
-                int val = generated_board.GetValue(digging_cycle[t] / 9, digging_cycle[t] % 9);
-                generated_board.SetValue(digging_cycle[t] / 9, digging_cycle[t] % 9, -1);
+                int val = generated_board.GetValue(digging_cycle[t] / size_m, digging_cycle[t] % size_m);
+                generated_board.SetValue(digging_cycle[t] / size_m, digging_cycle[t] % size_m, -1);
                 solver = new Solver(generated_board);
                 // If removing this value allows more than one solution, the value is put back.
                 if (!solver.CheckUniqueSolution())
                 {
-                    generated_board.SetValue(digging_cycle[t] / 9, digging_cycle[t] % 9, val);
+                    generated_board.SetValue(digging_cycle[t] / size_m, digging_cycle[t] % size_m, val);
                 }
             }
             param = new object[] {generated_board};
