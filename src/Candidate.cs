@@ -92,8 +92,7 @@ namespace Sudoku
 			if(obj is Candidate)
 			{
 				Candidate comp = (Candidate) obj;
-				int result = candidates_m.Count - comp.NumCandidates();
-				return result;
+				return candidates_m.Count - comp.NumCandidates();
 			}
 			throw new ArgumentException("object is not a Candidate");
 		}

@@ -101,7 +101,7 @@ namespace Sudoku
 			{
 				if(font != null)
 					font.Dispose();
-				font = new Font(family, (float)i, FontStyle.Regular, GraphicsUnit.Pixel);
+				font = new Font(family, i, FontStyle.Regular, GraphicsUnit.Pixel);
 				if (font.Size < cell_height*0.75)
 					break;
 			}
@@ -379,7 +379,7 @@ namespace Sudoku
                     r--;
                 }
             }
-			object[] param = new object[] {(int)1};
+			object[] param = new object[] {1};
 			BeginInvoke(DelegateUpdateProgress_m, param);
 
             Solver solver = new Solver(generated_board);
