@@ -354,25 +354,23 @@ namespace Sudoku
             // A Fisher-Yates shuffle writes a random permutation of 0..8 across row 0.
             for (int i = 0; i < size_m; i++)
             {
-                int r_;
-                r_ = random.Next(size_m - i) + i;
-                generated_board.SetValue(0, i, index_array[r_]);
+                int index = random.Next(size_m - i) + i;
+                generated_board.SetValue(0, i, index_array[index]);
                 int tmp = index_array[i];
-                index_array[i] = index_array[r_];
-                index_array[r_] = tmp;
+                index_array[i] = index_array[index];
+                index_array[index] = tmp;
             }
             // Fills column 0 from the values not yet used in index_array. When a draw conflicts
             // with the top-left block, the same row is tried again with a fresh draw.
             for (int r = 1; r < size_m; r++)
             {
-                int r_;
-                r_ = random.Next(size_m - r) + r;
-                if (generated_board.CheckPosition(r, 0, index_array[r_]))
+                int index = random.Next(size_m - r) + r;
+                if (generated_board.CheckPosition(r, 0, index_array[index]))
                 {
-                    generated_board.SetValue(r, 0, index_array[r_]);
+                    generated_board.SetValue(r, 0, index_array[index]);
                     int tmp = index_array[r];
-                    index_array[r] = index_array[r_];
-                    index_array[r_] = tmp;
+                    index_array[r] = index_array[index];
+                    index_array[index] = tmp;
                 }
                 else
                 {
